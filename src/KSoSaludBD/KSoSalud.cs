@@ -72,17 +72,10 @@ namespace KSoSaludBD
 
                 return DataReturn;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException Ex)
             {
                 InicializaServer();
-                DataReturn = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (DataReturn == null)
-                {
-                    return DBNull.Value;
-                }
-
-                return DataReturn;
+                throw new COMException(Ex.GetType().FullName + Message);
             }
             catch (Exception Ex)
             {
@@ -352,13 +345,13 @@ namespace KSoSaludBD
             {
                 p_data_out = 0;
                 p_txtError = Ex.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException Ex)
             {
                 p_data_out = 0;
                 p_txtError = Ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception Ex)
             {
@@ -563,10 +556,6 @@ namespace KSoSaludBD
             object[] Data_outA;
             int iRtaA;
 
-            object[] Data_InB;
-            object[] Data_outB;
-            int iRtaB;
-
             try
             {
                 Data_In = (object[])pDataIN;
@@ -587,13 +576,10 @@ namespace KSoSaludBD
                 pDataOUT = Data_outA;
                 return iRtaA;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException Ex)
             {
                 InicializaServer();
-                Data_InB = (object[])pDataIN;
-                iRtaB = com.EjecutarSQL(Data_InB, out Data_outB, out pStError);
-                pDataOUT = Data_outB;
-                return iRtaB;
+                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Message);
             }
             catch (Exception Ex)
             {

@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace KSoSaludBD.Tests
@@ -66,6 +67,8 @@ namespace KSoSaludBD.Tests
             Assert.Equal("ana", ((object[])datos)[0]);
             Assert.Equal(1, g_kSoSalud.ProgramLogin(new object[] { "ana", "" }, out datos, out error));
             Assert.Contains("no válidos", error);
+            ReiniciarServidor();
+            Assert.Equal(1, g_kSoSalud.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
         }
 
         [Fact]
@@ -148,13 +151,37 @@ namespace KSoSaludBD.Tests
             object ownerData = null;
             int registros;
 
-            ReiniciarServidor();
+            // Mono avisa la conexión perdida como tiempo agotado, que EjecutarSQL no repite: se ve en AS_GetRecords
             Ejecutar("INSERT INTO camas VALUES (1)");
             ReiniciarServidor();
             Assert.Equal("1", appServer.AS_GetRecords("camas", -1, out registros, 0, "", ref parametros, ref ownerData));
             // Generic no vuelve a conectar; va al final porque Mono no marca como fallido el canal perdido
             ReiniciarServidor();
             Assert.Throws<COMException>(() => g_kSoSalud.Generic(new object[] { "a" }, out salida));
+        }
+
+        [Fact]
+        public async Task TiempoAgotado_VuelveAIniciarSesionSinRepetirLaLlamada()
+        {
+            IniciarSesion();
+            Ejecutar("CREATE TABLE conteos (n INTEGER)");
+            KSoSalud otro = new KSoSalud();
+            otro.Set_Appserver("localhost:" + g_puerto, "KSoSaludWCF");
+            object datos;
+            string error;
+            otro.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error);
+            object ownerData = null;
+            int errores;
+
+            // La sentencia ocupa el servidor cerca de minuto y medio; el cliente espera un minuto
+            Task<COMException> lenta = Task.Run(() => Assert.Throws<COMException>(() => g_kSoSalud.EjecutarSQL(
+                new object[] { "WITH RECURSIVE c(x) AS (SELECT 1 UNION ALL SELECT x + 1 FROM c WHERE x < 270000000) "
+                    + "INSERT INTO conteos SELECT count(*) FROM c" }, out datos, out error)));
+            await Task.Delay(1000);
+            Assert.Throws<COMException>(() => otro.AS_ApplyUpdates("conteos", "1", -1, out errores, ref ownerData));
+            Assert.Contains("ingrese nuevamente", (await lenta).Message);
+            Assert.Equal(new object[] { "270000000" }, Ejecutar("SELECT n FROM conteos WHERE n > 1"));
+            otro.Dispose();
         }
 
         [Fact]
