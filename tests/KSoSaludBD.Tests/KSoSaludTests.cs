@@ -43,11 +43,11 @@ namespace KSoSaludBD.Tests
             g_host = KSoSaludWCF.KSoSaludWCF.AbrirServidor(g_puerto);
         }
 
-        private void IniciarSesion()
+        private static void IniciarSesion(KSoSalud pKSoSalud)
         {
             object datos;
             string error;
-            Assert.Equal(0, g_kSoSalud.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
+            Assert.Equal(0, pKSoSalud.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
         }
 
         private object[] Ejecutar(string pSentencia)
@@ -74,7 +74,7 @@ namespace KSoSaludBD.Tests
         [Fact]
         public void EjecutarSQL_DevuelveLasFilasOElErrorDeSQLite()
         {
-            IniciarSesion();
+            IniciarSesion(g_kSoSalud);
             Assert.Empty(Ejecutar("CREATE TABLE medicos (id INTEGER, nombre TEXT)"));
             Ejecutar("INSERT INTO medicos VALUES (1, 'Ana'), (2, 'Luis')");
             Assert.Equal(new object[] { "1|Ana", "2|Luis" }, Ejecutar("SELECT * FROM medicos"));
@@ -88,7 +88,7 @@ namespace KSoSaludBD.Tests
         [Fact]
         public void IAppServer_AplicaYLeeLosRegistrosDelProveedor()
         {
-            IniciarSesion();
+            IniciarSesion(g_kSoSalud);
             Midas.IAppServer appServer = g_kSoSalud;
             object parametros = null;
             object ownerData = null;
@@ -113,7 +113,7 @@ namespace KSoSaludBD.Tests
         [Fact]
         public void LlamadasKactus_RespondenDesdeSuEntrada()
         {
-            IniciarSesion();
+            IniciarSesion(g_kSoSalud);
             object salida;
 
             Assert.InRange(g_kSoSalud.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
@@ -135,7 +135,7 @@ namespace KSoSaludBD.Tests
 
             Assert.Contains("Sesión no iniciada",
                 Assert.Throws<COMException>(() => g_kSoSalud.Generic(new object[] { "a" }, out salida)).Message);
-            IniciarSesion();
+            IniciarSesion(g_kSoSalud);
             Assert.Contains("syntax error", Assert.Throws<COMException>(() =>
                 g_kSoSalud.AS_Execute("", "CREAT TABLE x (id)", ref parametros, ref ownerData)).Message);
         }
@@ -143,7 +143,7 @@ namespace KSoSaludBD.Tests
         [Fact]
         public void ConexionPerdida_VuelveAIniciarSesionYRepiteLaLlamada()
         {
-            IniciarSesion();
+            IniciarSesion(g_kSoSalud);
             Ejecutar("CREATE TABLE camas (id INTEGER)");
             Midas.IAppServer appServer = g_kSoSalud;
             object salida;
@@ -163,13 +163,13 @@ namespace KSoSaludBD.Tests
         [Fact]
         public async Task TiempoAgotado_VuelveAIniciarSesionSinRepetirLaLlamada()
         {
-            IniciarSesion();
+            IniciarSesion(g_kSoSalud);
             Ejecutar("CREATE TABLE conteos (n INTEGER)");
             KSoSalud otro = new KSoSalud();
             otro.Set_Appserver("localhost:" + g_puerto, "KSoSaludWCF");
+            IniciarSesion(otro);
             object datos;
             string error;
-            otro.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error);
             object ownerData = null;
             int errores;
 
@@ -187,7 +187,7 @@ namespace KSoSaludBD.Tests
         [Fact]
         public void Dispose_CierraElCanal()
         {
-            IniciarSesion();
+            IniciarSesion(g_kSoSalud);
             g_kSoSalud.Dispose();
             object salida;
             Assert.Throws<COMException>(() => g_kSoSalud.Generic(new object[] { "a" }, out salida));
