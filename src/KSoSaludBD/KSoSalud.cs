@@ -21,14 +21,14 @@ namespace KSoSaludBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_Servidor;
+        private string g_Servicio;
 
         public KSoSalud() { }
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -294,11 +294,11 @@ namespace KSoSaludBD
 
         }
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String pServidor, String pServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IKSoSaludWCF>(valueA, valueB).Channel;
+            g_Servidor = pServidor;
+            g_Servicio = pServicio;
+            com = new ServiceWrapper<IKSoSaludWCF>(pServidor, pServicio).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -595,7 +595,7 @@ namespace KSoSaludBD
     [ComVisible(true)]
     public interface IKSoSalud
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String pServidor, String pServicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
