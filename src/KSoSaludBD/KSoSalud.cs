@@ -420,15 +420,15 @@ namespace KSoSaludBD
             }
             catch (System.ServiceModel.CommunicationException Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             }
             catch (System.TimeoutException Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             }
             catch (Exception Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Ex.Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Ex.Message);
             }
         }
 
@@ -444,15 +444,15 @@ namespace KSoSaludBD
             }
             catch (System.ServiceModel.CommunicationException Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             }
             catch (System.TimeoutException Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             }
             catch (Exception Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Ex.Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Ex.Message);
             }
 
         }
@@ -474,15 +474,15 @@ namespace KSoSaludBD
             }
             catch (System.ServiceModel.CommunicationException Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             }
             catch (System.TimeoutException Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             }
             catch (Exception Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Ex.Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Ex.Message);
             }
         }
 
@@ -506,15 +506,15 @@ namespace KSoSaludBD
             }
             catch (System.ServiceModel.CommunicationException Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             }
             catch (System.TimeoutException Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             }
             catch (Exception Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Ex.Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Ex.Message);
             }
         }
 
@@ -533,15 +533,15 @@ namespace KSoSaludBD
             }
             catch (System.ServiceModel.CommunicationException Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             }
             catch (System.TimeoutException Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             }
             catch (Exception Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Ex.Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Ex.Message);
             }
         }
 
@@ -579,11 +579,11 @@ namespace KSoSaludBD
             catch (System.TimeoutException Ex)
             {
                 InicializaServer();
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             }
             catch (Exception Ex)
             {
-                throw new COMException(Ex.GetType().FullName.ToString() + "  " + Ex.Message);
+                throw new COMException(Ex.GetType().FullName + "  " + Ex.Message);
             }
         }
     }
