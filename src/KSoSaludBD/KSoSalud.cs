@@ -495,10 +495,7 @@ namespace KSoSaludBD
             {
                 object[] Data_In = (object[])pDataIN;
 
-                int Data_out;
-
-                Data_out = com.GenerarRMT(Data_In);
-                return Data_out;
+                return com.GenerarRMT(Data_In);
             }
             catch (System.ServiceModel.FaultException Ex)
             {
@@ -552,10 +549,6 @@ namespace KSoSaludBD
             object[] Data_out;
             int iRta;
 
-            object[] Data_InA;
-            object[] Data_outA;
-            int iRtaA;
-
             try
             {
                 Data_In = (object[])pDataIN;
@@ -571,10 +564,10 @@ namespace KSoSaludBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                Data_InA = (object[])pDataIN;
-                iRtaA = com.EjecutarSQL(Data_InA, out Data_outA, out pStError);
-                pDataOUT = Data_outA;
-                return iRtaA;
+                Data_In = (object[])pDataIN;
+                iRta = com.EjecutarSQL(Data_In, out Data_out, out pStError);
+                pDataOUT = Data_out;
+                return iRta;
             }
             catch (System.TimeoutException Ex)
             {
